@@ -26,8 +26,8 @@ namespace BenchFree
         // m_knownStations is all station names the player built or stood next to.
         private static bool KnowsStation(Player p, string name)
         {
-            Dictionary<string, int> ks = KnownStationsField != null ? KnownStationsField.GetValue(p) as Dictionary<string, int> : null;
-            return ks != null && ks.ContainsKey(name);
+            Dictionary<string, int> knownStations = KnownStationsField != null ? KnownStationsField.GetValue(p) as Dictionary<string, int> : null;
+            return knownStations != null && knownStations.ContainsKey(name);
         }
 
         [HarmonyPrefix, HarmonyPatch(typeof(Player), nameof(Player.HaveRequirements), new[] { typeof(Piece), typeof(Player.RequirementMode) })]
